@@ -1,0 +1,54 @@
+using UnityEngine;
+
+public class CameraMove : MonoBehaviour {
+	private float camSpeed = 0.05f;
+	private Vector3 target;
+	private float orthoTarget;
+	public float startingYPos;
+	public GameObject floor;
+	public float targetOrthoSizeH;
+
+	// Use this for initialization
+	void Start () {
+		float width = GetComponent<Camera>().pixelWidth;
+		float height = GetComponent<Camera>().pixelHeight;
+		
+		float floorHeightScreenspace = floor.transform.localScale.x/2;
+		float currentHeightScreenspace = floorHeightScreenspace * height / width;
+		targetOrthoSizeH = currentHeightScreenspace;
+		startingYPos = targetOrthoSizeH-1;
+		reset();
+	}
+
+	public void reset() {
+		var camera = GetComponent<Camera>();
+		camera.orthographicSize = orthoTarget = targetOrthoSizeH;
+		transform.position = target = new Vector3(0, startingYPos, -10);
+	}
+	
+	// Update is called once per frame
+	void Update () {
+		float fps = 50;
+		Vector3 ltemp = transform.position;
+		float camSpeedNow = camSpeed * fps * Time.deltaTime;
+		ltemp = (ltemp) * (1 - camSpeedNow) + target * camSpeedNow;
+		transform.position = ltemp;
+		GetComponent<Camera>().orthographicSize = GetComponent<Camera>().orthographicSize * (1 - camSpeedNow) + orthoTarget * camSpeedNow;
+	}
+
+	public void setTarget(Vector3 target) {
+		this.target = target;
+	}
+
+	public void setOrthoTarget(float target) {
+		this.orthoTarget = target;
+	}
+
+	public void moveBy(Vector3 addTarget) {
+		target += addTarget;
+	}
+
+	public float getOrthoStability() {
+		return Mathf.Abs(GetComponent<Camera>().orthographicSize - orthoTarget);
+	}
+}
