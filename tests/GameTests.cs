@@ -1,0 +1,55 @@
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// The engine stand-in's state is static: the tests of this one class run one at a time, each from clean prefs.
+public class GameTests {
+	const string startText = "Tap the screen \r\nto flip shapes.";
+	StringWriter output = new StringWriter();
+	CreateTrapez manager;
+
+	public GameTests() {
+		Directory.SetCurrentDirectory(Directory.CreateTempSubdirectory().FullName);
+		Console.SetOut(output);
+		Input.touchCount = 0;
+		UnityEngine.Random.InitState(1);
+	}
+
+	void newScene() {
+		Host.scene.Clear();
+		manager = Program.buildScene();
+	}
+
+	string score() { return manager.scoreTxt.GetComponent<GUIText>().text; }
+	string info() { return manager.infoTxt.GetComponent<GUIText>().text; }
+	float cameraSize() { return manager.mainCamera.GetComponent<Camera>().orthographicSize; }
+	List<TrapezFall> shapes() { return Host.scene.Select(g => g.GetComponent<TrapezFall>()).Where(t => t != null).ToList(); }
+
+	int framesUntil(Func<bool> done) {
+		int frames = 0;
+		for(; !done(); frames++) {
+			Assert.True(frames < 20000);
+			Host.Frame();
+		}
+		return frames;
+	}
+
+	[Fact]
+	public void shapeFallsAndSeatsOnThePile() {
+		newScene();
+		Program.command("1");
+		TrapezFall first = shapes().Single();
+		framesUntil(() => score() == "1");
+		Assert.True(first.isSeated());
+		Assert.Equal(new Vector3(0, 0, 0), first.transform.position);
+		Assert.Contains("sound: pile", output.ToString());
+		TrapezFall next = shapes().Last();
+		float top = next.transform.position.y;
+		Program.command("10");
+		Assert.True(next.transform.position.y < top && !next.isSeated());
+	}
+}
