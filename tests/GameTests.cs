@@ -38,6 +38,10 @@ public class GameTests {
 		return frames;
 	}
 
+	void breakPile() {
+		framesUntil(() => output.ToString().Contains("sound: break"));
+	}
+
 	[Fact]
 	public void shapeFallsAndSeatsOnThePile() {
 		newScene();
@@ -51,5 +55,19 @@ public class GameTests {
 		float top = next.transform.position.y;
 		Program.command("10");
 		Assert.True(next.transform.position.y < top && !next.isSeated());
+	}
+
+	[Fact]
+	public void higherScoreSavesPictureAndHighScore() {
+		PlayerPrefs.SetInt("highscore", 5);
+		newScene();
+		breakPile();
+		Assert.Equal("6", score());
+		framesUntil(() => File.Exists("folders/score_6.png"));
+		Assert.Equal(6, PlayerPrefs.GetInt("highscore", 0));
+		Program.command("6");
+		Assert.Equal("high score \r\nsaved as \r\n/folders\r\n/score_6.png", info());
+		Program.command("tap");
+		Assert.Equal("0", score());
 	}
 }
