@@ -138,7 +138,7 @@ public class CreateTrapez : MonoBehaviour {
 			float highestPos = Mathf.Max(lastTrapez.GetComponent<TrapezFall>().getHighestPosition().y, 50);
 			mainCamera.GetComponent<CameraMove>().setTarget(new Vector3(0, highestPos/2, -10));
 			mainCamera.GetComponent<CameraMove>().setOrthoTarget(highestPos/2 + 0.5f);
-			if(mainCamera.GetComponent<CameraMove>().getOrthoStability() < 0.01 && !pictureTaken && pillar.Count >= highScore) {
+			if(mainCamera.GetComponent<CameraMove>().getOrthoStability() < 0.01 && !pictureTaken && pillar.Count > highScore) {
 				highScore = pillar.Count - 1;
 				PlayerPrefs.SetInt("highscore", highScore);
 				scoreFileName = "score_" + highScore.ToString();
@@ -147,7 +147,7 @@ public class CreateTrapez : MonoBehaviour {
 				pictureTaken = true;
 			}
 			if(oneFrameInput) {
-        if(pictureTaken || pillar.Count < highScore) {
+        if(pictureTaken || pillar.Count <= highScore) {
 					reset();
 				}
 			}

@@ -70,4 +70,20 @@ public class GameTests {
 		Program.command("tap");
 		Assert.Equal("0", score());
 	}
+
+	[Fact]
+	public void lowerScoreKeepsHighScoreAndTapStartsNewGame() {
+		PlayerPrefs.SetInt("highscore", 7);
+		newScene();
+		breakPile();
+		List<TrapezFall> old = shapes();
+		Program.command("200");
+		Assert.Equal(7, PlayerPrefs.GetInt("highscore", 0));
+		Assert.False(Directory.Exists("folders"));
+		Program.command("tap");
+		Assert.DoesNotContain(shapes(), old.Contains);
+		Assert.Equal("0", score());
+		Assert.False(shapes().Single().isSeated());
+		Assert.Equal(1, PlayerPrefs.GetInt("nbSessions", -1));
+	}
 }
