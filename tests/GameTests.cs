@@ -86,4 +86,141 @@ public class GameTests {
 		Assert.False(shapes().Single().isSeated());
 		Assert.Equal(1, PlayerPrefs.GetInt("nbSessions", -1));
 	}
+
+	[Fact]
+	public void startMessageShowsGamesAndHighScoreAfterTwentyGames() {
+		PlayerPrefs.SetInt("nbSessions", 18);
+		newScene();
+		Program.command("1");
+		Assert.Equal(startText, info());
+		Assert.Equal(19, PlayerPrefs.GetInt("nbSessions", -1));
+		PlayerPrefs.SetInt("highscore", 7);
+		newScene();
+		Program.command("1");
+		Assert.Equal(startText, info());
+		newScene();
+		Program.command("1");
+		Assert.Equal("games : 20\r\nhighscore :7", info());
+		Assert.Equal(21, PlayerPrefs.GetInt("nbSessions", -1));
+	}
+
+	[Fact]
+	public void tapFlipsTheFallingShapeOnce() {
+		newScene();
+		Program.command("1");
+		TrapezFall shape = shapes().Single();
+		float angle = shape.topAngle;
+		Vector3[] before = shape.GetComponent<MeshFilter>().mesh.vertices;
+		Program.command("tap");
+		Assert.Contains("sound: tilt", output.ToString());
+		Assert.Equal(-angle, shape.topAngle);
+		Vector3[] after = shape.GetComponent<MeshFilter>().mesh.vertices;
+		Assert.Equal((before[2].y, before[3].y), (after[3].y, after[2].y));
+		Program.command("1");
+		Input.touchCount = 1;
+		Program.command("5");
+		Assert.Equal(angle, shape.topAngle);
+		Input.touchCount = 0;
+		Program.command("1");
+		Program.command("enter");
+		Assert.Equal(-angle, shape.topAngle);
+	}
+
+	[Fact]
+	public void pileBreaksWhenAShapeSticksOut() {
+		newScene();
+		breakPile();
+		TrapezFall last = shapes().Last();
+		List<GameObject> pieces = Host.scene.Where(g => g.GetComponent<Explosion>() != null).ToList();
+		Assert.NotEmpty(pieces);
+		Assert.All(pieces, p => Assert.Equal(last.getFurthestPoint(), p.transform.position));
+		float size = cameraSize();
+		Program.command("100");
+		Assert.All(shapes(), s => Assert.True(s.isSeated()));
+		Assert.Equal(last, shapes().Last());
+		Assert.True(cameraSize() > size + 5);
+	}
+
+	[Fact]
+	public void breakCheckUsesTheScreenEdges() {
+		foreach((float x, bool breaks) in new[] { (5.99f, false), (6.01f, true), (-5.99f, false), (-6.01f, true) }) {
+			output.GetStringBuilder().Clear();
+			newScene();
+			Program.command("1");
+			framesUntil(() => shapes()[0].isSeated());
+			shapes()[0].transform.position = new Vector3(x, 0, 0);
+			Program.command("1");
+			Assert.Equal(breaks, output.ToString().Contains("sound: break"));
+		}
+	}
+
+	[Fact]
+	public void firstGameStartsWithSlowerShapes() {
+		newScene();
+		Assert.Equal(190, framesUntil(() => score() == "1"));
+		Assert.Equal(95, framesUntil(() => score() == "2"));
+		newScene();
+		Assert.Equal(40, framesUntil(() => score() == "1"));
+	}
+
+	[Fact]
+	public void menuTurnsSoundOffAndOn() {
+		newScene();
+		Program.command("menu");
+		Program.command("1");
+		Assert.Equal("sound off", info());
+		output.GetStringBuilder().Clear();
+		newScene();
+		framesUntil(() => score() == "1");
+		Program.command("tap");
+		Assert.DoesNotContain("sound:", output.ToString());
+		Program.command("menu");
+		Program.command("1");
+		Assert.Equal("sound on", info());
+		Assert.Equal(1, PlayerPrefs.GetInt("soundOn", 0));
+		Program.command("tap");
+		Assert.Contains("sound: tilt", output.ToString());
+	}
+
+	[Fact]
+	public void infoTextStaysThenLosesALetterEachFrame() {
+		newScene();
+		Program.command("200");
+		Assert.Equal(startText, info());
+		Program.command("1");
+		Assert.Equal(startText.Substring(1), info());
+		Program.command((startText.Length - 1).ToString());
+		Assert.Equal("", info());
+	}
+
+	[Fact]
+	public void explosionDriftsShrinksAndGoes() {
+		newScene();
+		GameObject piece = (GameObject)GameObject.Instantiate(manager.explosion, new Vector3(0, 0, 0), Quaternion.identity);
+		Program.command("1");
+		Vector3 first = piece.transform.position;
+		Program.command("1");
+		Vector3 second = piece.transform.position;
+		Program.command("1");
+		Assert.NotEqual(first, second);
+		Assert.Equal(second.x - first.x, piece.transform.position.x - second.x, 4);
+		Assert.Equal(0.729f, piece.transform.localScale.x, 4);
+		Program.command("13");
+		Assert.Contains(piece, Host.scene);
+		Program.command("1");
+		Assert.DoesNotContain(piece, Host.scene);
+	}
+
+	[Fact]
+	public void escapeEndsTheProgram() {
+		ProcessStartInfo start = new ProcessStartInfo("dotnet", typeof(Program).Assembly.Location) { RedirectStandardInput = true, RedirectStandardOutput = true };
+		using(Process game = Process.Start(start)) {
+			game.StandardInput.WriteLine("1\nescape");
+			bool ended = game.WaitForExit(30000);
+			if(!ended)
+				game.Kill();
+			Assert.True(ended);
+			Assert.Equal(0, game.ExitCode);
+		}
+	}
 }
