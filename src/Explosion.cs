@@ -1,10 +1,11 @@
 using UnityEngine;
 
 public class Explosion : MonoBehaviour {
-	private Vector3 translation = new Vector3(UnityEngine.Random.Range(-1, 1), UnityEngine.Random.Range(-1, 1), 0);
+	private Vector3 translation;
 
 	void Start() {
 		transform.position += new Vector3(UnityEngine.Random.value * 2, UnityEngine.Random.value * 2, -1);
+		translation = new Vector3(UnityEngine.Random.Range(-1f, 1f), UnityEngine.Random.Range(-1f, 1f), 0);
 	}
 
 	void Update () {

@@ -209,6 +209,12 @@ public class GameTests {
 		Assert.Contains(piece, Host.scene);
 		Program.command("1");
 		Assert.DoesNotContain(piece, Host.scene);
+		List<GameObject> pieces = Enumerable.Range(0, 20).Select(i => (GameObject)GameObject.Instantiate(manager.explosion, new Vector3(0, 0, 0), Quaternion.identity)).ToList();
+		Program.command("1");
+		Vector3[] starts = pieces.Select(p => p.transform.position).ToArray();
+		Program.command("1");
+		Assert.Contains(pieces, p => p.transform.position.x > starts[pieces.IndexOf(p)].x);
+		Assert.Contains(pieces, p => p.transform.position.y > starts[pieces.IndexOf(p)].y);
 	}
 
 	[Fact]
