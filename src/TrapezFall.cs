@@ -68,8 +68,7 @@ public class TrapezFall : MonoBehaviour {
 	}
 
 	public void reverse() {
-		bool tempBool = true;
-		reversed ^= tempBool;
+		reversed = !reversed;
 		topAngle *= -1;
 		float tmp = rightBorder;
 		rightBorder = leftBorder;
