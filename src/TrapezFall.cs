@@ -79,7 +79,6 @@ public class TrapezFall : MonoBehaviour {
 	public void createTrapez(float currentTrapezWidth, float currentTrapezHeight) {
 		this.currentTrapezWidth = currentTrapezWidth;
 		this.currentTrapezHeight = currentTrapezHeight;
-		transform.position += new Vector3(0, 0, 0);
 		float maxHeightDiff = Mathf.Atan(currentTrapezHeight/(currentTrapezWidth/2));
 		topAngle = UnityEngine.Random.Range(-maxHeightDiff, maxHeightDiff) * 2.0f / 3.0f;
 		float heightDiff = Mathf.Tan(topAngle) * currentTrapezWidth / 2;
