@@ -24,19 +24,19 @@ public class TrapezFall : MonoBehaviour {
 	
 	// Update is called once per frame
 	void Update () {
-		if(manager.GetComponent<CreateTrapez>().oneFrameInput && !seated) {
-			manager.GetComponent<CreateTrapez>().pileAudioPlayer.GetComponent<AudioPlayer>().playTiltPile();
+		if(manager.oneFrameInput && !seated) {
+			manager.pileAudioPlayer.GetComponent<AudioPlayer>().playTiltPile();
 			reverse();
 		}
 		if(!seated) {
-			float rat = 1 - (transform.position.y - seatPosition.y) / (manager.GetComponent<CreateTrapez>().fallFrom - seatPosition.y);
+			float rat = 1 - (transform.position.y - seatPosition.y) / (manager.fallFrom - seatPosition.y);
 
 			currentRotation = this.seatAngle * rat * 180 / Mathf.PI;
 			transform.eulerAngles = new Vector3(0, 0, currentRotation);
 			transform.position = new Vector3(startX * (1 - rat) + seatPosition.x * rat, transform.position.y, transform.position.z);
 			if(rat > 0.9 && !pileSoundPlayed) {
           pileSoundPlayed = true;
-          manager.GetComponent<CreateTrapez>().pileAudioPlayer.GetComponent<AudioPlayer>().playPile();
+          manager.pileAudioPlayer.GetComponent<AudioPlayer>().playPile();
 			}
 		}
 
