@@ -13,9 +13,8 @@ public class CameraMove : MonoBehaviour {
 		float width = GetComponent<Camera>().pixelWidth;
 		float height = GetComponent<Camera>().pixelHeight;
 		
-		float floorHeightScreenspace = floor.transform.localScale.x/2;
-		float currentHeightScreenspace = floorHeightScreenspace * height / width;
-		targetOrthoSizeH = currentHeightScreenspace;
+		float floorHalfWidth = floor.transform.localScale.x/2;
+		targetOrthoSizeH = floorHalfWidth * height / width;
 		startingYPos = targetOrthoSizeH-1;
 		reset();
 	}
@@ -29,10 +28,8 @@ public class CameraMove : MonoBehaviour {
 	// Update is called once per frame
 	void Update () {
 		float fps = 50;
-		Vector3 ltemp = transform.position;
 		float camSpeedNow = camSpeed * fps * Time.deltaTime;
-		ltemp = (ltemp) * (1 - camSpeedNow) + target * camSpeedNow;
-		transform.position = ltemp;
+		transform.position = transform.position * (1 - camSpeedNow) + target * camSpeedNow;
 		GetComponent<Camera>().orthographicSize = GetComponent<Camera>().orthographicSize * (1 - camSpeedNow) + orthoTarget * camSpeedNow;
 	}
 
