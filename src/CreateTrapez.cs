@@ -105,8 +105,7 @@ public class CreateTrapez : MonoBehaviour {
 
 			if(tf.isSeated()) {
 				float pW = mainCamera.GetComponent<Camera>().pixelWidth;
-				Mesh meshM = lastTrapez.GetComponent<MeshFilter>().mesh;
-				Vector3[] vertices = meshM.vertices;
+				Vector3[] vertices = lastTrapez.GetComponent<MeshFilter>().mesh.vertices;
 				int i = 0;
 				while(i < vertices.Length) {
 					Vector3 worldP = lastTrapez.transform.TransformPoint(vertices[i]);
